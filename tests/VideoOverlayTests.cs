@@ -31,16 +31,17 @@ namespace tests
 
         static string[] Texts(XElement document) => document.Descendants(svg + "text").Select(t => t.Value).ToArray();
 
+        static string Attributes(XElement element, params string[] names) => string.Join(" ", names.Select(a => (string)element.Attribute(a)));
+
         static string[] Shapes(XElement document, string name, params string[] attributes) =>
-            document.Descendants(svg + name).Select(e => string.Join(" ", attributes.Select(a => (string)e.Attribute(a)))).ToArray();
+            document.Descendants(svg + name).Select(e => Attributes(e, attributes)).ToArray();
 
         [Fact]
         public void Renders_telemetry_HUD_and_tracker_at_the_frame_size()
         {
             XElement document = Render(State());
 
-            Assert.Equal(new[] { "1280", "720", "0, 0, 1280, 720" },
-                         new[] { "width", "height", "viewBox" }.Select(a => (string)document.Attribute(a)));
+            Assert.Equal("1280 720 0, 0, 1280, 720", Attributes(document, "width", "height", "viewBox"));
             string[] texts = Texts(document);
             Assert.Contains("ALT:123.4 m", texts);
             Assert.Contains("LAT:46.05512", texts);
@@ -101,8 +102,7 @@ namespace tests
             videoOverlay.FrameHeight = 480;
 
             XElement document = Render(videoOverlay, State());
-            Assert.Equal(new[] { "640", "480", "0, 0, 640, 480" },
-                         new[] { "width", "height", "viewBox" }.Select(a => (string)document.Attribute(a)));
+            Assert.Equal("640 480 0, 0, 640, 480", Attributes(document, "width", "height", "viewBox"));
         }
     }
 }
