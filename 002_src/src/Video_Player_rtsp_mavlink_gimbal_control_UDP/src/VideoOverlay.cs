@@ -244,7 +244,7 @@ namespace PririTix.gst_player
                 EndY = center_y,
                 Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             DrawTextLine(value.ToString("0.00").Replace(',', '.'), center_x + RectangleLength + 100, center_y+10, fontsize, Color.White);
@@ -341,7 +341,7 @@ namespace PririTix.gst_player
                 EndY = center_y,                
                 Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             DrawTextLine(value.ToString("0.0").Replace(',', '.'), center_x - RectangleLength - 150, center_y + 10, fontsize, Color.White);
@@ -401,7 +401,7 @@ namespace PririTix.gst_player
                 EndY = center_y + RectangleLength,
                 Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             elementCollections = this.svgGroup.Children;
@@ -413,7 +413,7 @@ namespace PririTix.gst_player
                 EndY = center_y,
                 Fill = new Svg.SvgColourServer(Color.White),
                 Stroke = new Svg.SvgColourServer(Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
         }
         private void DrawTrackerRectangle(int x, int y)
@@ -431,7 +431,7 @@ namespace PririTix.gst_player
                 Height = TRACKER_ICON_SIZE,
                 Fill = new Svg.SvgColourServer(Color.Transparent),
                 Stroke = new Svg.SvgColourServer(Color.Yellow),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
         }
         private void DrawVerticalNeedle(float needlePosition, int minMapY = -50, int maxMapY = 50, Color? color = null)
@@ -451,7 +451,7 @@ namespace PririTix.gst_player
                 Height = RectangleHeight * 2,
                 Fill = new Svg.SvgColourServer(Color.Transparent),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             // Draw vertical center line
@@ -464,7 +464,7 @@ namespace PririTix.gst_player
                 EndY = start_y,
                 Fill = new Svg.SvgColourServer(Color.Transparent),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             if (needlePosition > maxMapY)
@@ -502,7 +502,7 @@ namespace PririTix.gst_player
                 Height = RectangleHeight * 2,
                 Fill = new Svg.SvgColourServer(Color.Transparent),
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
-                StrokeWidth = 2
+                StrokeWidth = STROKE_WIDTH
             });
 
             if (needlePosition > maxMapX)
