@@ -180,7 +180,6 @@ namespace PririTix.gst_player
                 Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                 StrokeWidth = 3
             });
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = p3.X,
@@ -211,7 +210,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x + RectangleLength,
@@ -223,7 +221,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x + RectangleLength,
@@ -235,7 +232,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x + RectangleLength - 10,
@@ -259,7 +255,6 @@ namespace PririTix.gst_player
             {
                 if (i % 5 == 0)
                 {
-                    elementCollections = this.svgGroup.Children;
                     elementCollections.Add(new SvgLine
                     {
                         StartX = Yt,
@@ -274,7 +269,6 @@ namespace PririTix.gst_player
                 }
                 else
                 {
-                    elementCollections = this.svgGroup.Children;
                     elementCollections.Add(new SvgLine
                     {
                         StartX = Yt,
@@ -308,7 +302,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x - RectangleLength,
@@ -320,7 +313,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x - RectangleLength,
@@ -332,7 +324,6 @@ namespace PririTix.gst_player
                 StrokeWidth = 3
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x - RectangleLength + 10,
@@ -356,7 +347,6 @@ namespace PririTix.gst_player
             {
                 if (i % 5 == 0)
                 {
-                    elementCollections = this.svgGroup.Children;
                     elementCollections.Add(new SvgLine
                     {
                         StartX = Yt,
@@ -371,7 +361,6 @@ namespace PririTix.gst_player
                 }
                 else
                 {
-                    elementCollections = this.svgGroup.Children;
                     elementCollections.Add(new SvgLine
                     {
                         StartX = Yt,
@@ -404,7 +393,6 @@ namespace PririTix.gst_player
                 StrokeWidth = STROKE_WIDTH
             });
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine
             {
                 StartX = center_x - RectangleLength,
@@ -455,7 +443,6 @@ namespace PririTix.gst_player
             });
 
             // Draw vertical center line
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgLine()
             {
                 StartX = start_x,
@@ -474,7 +461,6 @@ namespace PririTix.gst_player
 
             int map_value = (int)Helpers.map(needlePosition, minMapY, maxMapY, start_y - RectangleHeight, start_y + RectangleHeight);
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgCircle()
             {
                 CenterX = start_x + RectangleWidth,
@@ -512,7 +498,6 @@ namespace PririTix.gst_player
 
             int map_value = (int)Helpers.map(needlePosition, minMapX, maxMapX, start_x - RectangleWidth, start_x + RectangleWidth);
 
-            elementCollections = this.svgGroup.Children;
             elementCollections.Add(new SvgCircle()
             {
                 CenterX = map_value,
