@@ -248,8 +248,8 @@ namespace PririTix.gst_player
             float step = 21;
             float dxy = 2 * RectangleHeight / step;
             float Start = value - (step * 0.5f);
-            float Xt = center_y - RectangleHeight;
-            float Yt = center_x + RectangleLength;
+            float Yt = center_y - RectangleHeight;
+            float Xt = center_x + RectangleLength;
 
             for (long i = (int)(value - step / 2) + 1; i <= value + step / 2; i++)
             {
@@ -257,24 +257,24 @@ namespace PririTix.gst_player
                 {
                     elementCollections.Add(new SvgLine
                     {
-                        StartX = Yt,
-                        StartY = Xt - dxy * (i - Start) + RectangleHeight * 2,
-                        EndX = Yt + 40,
-                        EndY = Xt - dxy * (i - Start) + RectangleHeight * 2,
+                        StartX = Xt,
+                        StartY = Yt - dxy * (i - Start) + RectangleHeight * 2,
+                        EndX = Xt + 40,
+                        EndY = Yt - dxy * (i - Start) + RectangleHeight * 2,
                         Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         StrokeWidth = 1
                     });
-                    DrawTextLine(String.Format("{0,5}", i), (int)(Yt + 50), (int)(Xt - dxy * (i - Start) + RectangleHeight * 2) + 5, 22, Color.White);
+                    DrawTextLine(String.Format("{0,5}", i), (int)(Xt + 50), (int)(Yt - dxy * (i - Start) + RectangleHeight * 2) + 5, 22, Color.White);
                 }
                 else
                 {
                     elementCollections.Add(new SvgLine
                     {
-                        StartX = Yt,
-                        StartY = Xt - dxy * (i - Start) + RectangleHeight * 2,
-                        EndX = Yt + 20,
-                        EndY = Xt - dxy * (i - Start) + RectangleHeight * 2,
+                        StartX = Xt,
+                        StartY = Yt - dxy * (i - Start) + RectangleHeight * 2,
+                        EndX = Xt + 20,
+                        EndY = Yt - dxy * (i - Start) + RectangleHeight * 2,
                         Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         StrokeWidth = 1
@@ -340,8 +340,8 @@ namespace PririTix.gst_player
             float step = 16;
             float dxy = 2 * RectangleHeight / step;
             float Start = value - (step * 0.5f);
-            float Xt = center_y - RectangleHeight;
-            float Yt = center_x - RectangleLength;
+            float Yt = center_y - RectangleHeight;
+            float Xt = center_x - RectangleLength;
 
             for (long i = (long)(value - step / 2) + 1; i <= (long)(value + step / 2); i++)
             {
@@ -349,24 +349,24 @@ namespace PririTix.gst_player
                 {
                     elementCollections.Add(new SvgLine
                     {
-                        StartX = Yt,
-                        StartY = Xt - dxy * (i - Start) + RectangleHeight * 2,
-                        EndX = Yt - 40,
-                        EndY = Xt - dxy * (i - Start) + RectangleHeight * 2,
+                        StartX = Xt,
+                        StartY = Yt - dxy * (i - Start) + RectangleHeight * 2,
+                        EndX = Xt - 40,
+                        EndY = Yt - dxy * (i - Start) + RectangleHeight * 2,
                         Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         StrokeWidth = 1
                     });
-                    DrawTextLine(String.Format("{0,5}", i), (int)(Yt - 70), (int)(Xt - dxy * (i - Start) + RectangleHeight * 2) + 5, 22, Color.White);
+                    DrawTextLine(String.Format("{0,5}", i), (int)(Xt - 70), (int)(Yt - dxy * (i - Start) + RectangleHeight * 2) + 5, 22, Color.White);
                 }
                 else
                 {
                     elementCollections.Add(new SvgLine
                     {
-                        StartX = Yt,
-                        StartY = Xt - dxy * (i - Start) + RectangleHeight * 2,
-                        EndX = Yt - 20,
-                        EndY = Xt - dxy * (i - Start) + RectangleHeight * 2,
+                        StartX = Xt,
+                        StartY = Yt - dxy * (i - Start) + RectangleHeight * 2,
+                        EndX = Xt - 20,
+                        EndY = Yt - dxy * (i - Start) + RectangleHeight * 2,
                         Fill = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         Stroke = new Svg.SvgColourServer(color.HasValue ? color.Value : Color.White),
                         StrokeWidth = 1
