@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Linq;
-using Enum = System.Enum;
 
 namespace JoystickControlApi
 {
@@ -129,7 +128,7 @@ namespace JoystickControlApi
                 if (XInputGetState(m_oJoyId, ref oXInput_dx) == 0)
                 {
                     var buttons = ConvertToXButtons(oXInput_dx.Gamepad.wButtons);
-                    var buttos = buttons.ToString().Replace(" ", "").Split(',');
+                    var buttonNames = buttons.ToString().Replace(" ", "").Split(',');
 
                     joystickInfo.m_deviceInfo.m_iButtons = 0;
                     for (uint i = 0; i < 10; i++)
@@ -143,10 +142,10 @@ namespace JoystickControlApi
                     }
 
                     // A B X Y
-                    joystickInfo.m_deviceInfo.m_aButtons[10] = buttos.Contains("A") ? (byte)1 : (byte)0;
-                    joystickInfo.m_deviceInfo.m_aButtons[11] = buttos.Contains("B") ? (byte)1 : (byte)0;
-                    joystickInfo.m_deviceInfo.m_aButtons[12] = buttos.Contains("X") ? (byte)1 : (byte)0;
-                    joystickInfo.m_deviceInfo.m_aButtons[13] = buttos.Contains("Y") ? (byte)1 : (byte)0;
+                    joystickInfo.m_deviceInfo.m_aButtons[10] = buttonNames.Contains("A") ? (byte)1 : (byte)0;
+                    joystickInfo.m_deviceInfo.m_aButtons[11] = buttonNames.Contains("B") ? (byte)1 : (byte)0;
+                    joystickInfo.m_deviceInfo.m_aButtons[12] = buttonNames.Contains("X") ? (byte)1 : (byte)0;
+                    joystickInfo.m_deviceInfo.m_aButtons[13] = buttonNames.Contains("Y") ? (byte)1 : (byte)0;
 
                     joystickInfo.m_deviceInfo.m_axis[0] = map(oXInput_dx.Gamepad.sThumbLX, short.MinValue, short.MaxValue, 0, 255);
                     joystickInfo.m_deviceInfo.m_axis[1] = map(oXInput_dx.Gamepad.sThumbLY, short.MinValue, short.MaxValue, 0, 255);
