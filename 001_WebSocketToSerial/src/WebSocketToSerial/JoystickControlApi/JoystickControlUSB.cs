@@ -40,18 +40,17 @@ namespace JoystickControlApi
             uint uiNumDevs;
             uiNumDevs = joyGetNumDevs();
             uint j = 0;
-            int  jjc = 0;
+            int joystickCount = 0;
             while (j < uiNumDevs)
             {
                 if (joyGetPos(j, out m_oJoyInfo) == 0)
                 {
-                    jjc++;
-                    JOYCAPS jc  = new JOYCAPS();
-                    JOYSTICK_ERROR rv = joyGetDevCaps(j, out jc,JOYCAPS.SizeInBytes);
+                    joystickCount++;
+                    joyGetDevCaps(j, out _, JOYCAPS.SizeInBytes);
                 }
                 j++;
             }
-            return jjc;
+            return joystickCount;
         }
 
 
@@ -72,7 +71,7 @@ namespace JoystickControlApi
         public void JostickControl()
         {
             JoystickControlEventArgs joystickInfo = new JoystickControlEventArgs(m_oDeviceInfo);
-            m_oJoyInfoEx.dwSize = (uint)Marshal.SizeOf((typeof(JOYINFOEX)));
+            m_oJoyInfoEx.dwSize = (uint)Marshal.SizeOf(typeof(JOYINFOEX));
             m_oJoyInfoEx.dwFlags = 0x00FF;
             do
             {
