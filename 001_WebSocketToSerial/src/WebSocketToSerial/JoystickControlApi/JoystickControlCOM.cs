@@ -104,7 +104,7 @@ namespace JoystickControlApi
         {
 
             // method returns value of bit at bitNumber
-            return (byte)((b) & (1 << bitNumber));
+            return (byte)(b & (1 << bitNumber));
 
         }
 
@@ -172,8 +172,8 @@ namespace JoystickControlApi
                     Byte cmd2 = (byte)(Byte3 >> 1);
                     Byte cmd1 = (byte)(cmd2 >> 2);
                     Byte sign = (byte)(getbitNum(cmd2, 0) + getbitNum(cmd2, 1));
-                    m_oDeviceInfo.m_axis[0] = sign == 2 ? (int)(0x7F + Byte4 * 2) : (int)(0x7F - Byte4 * 2);
-                    m_oDeviceInfo.m_axis[1] = cmd1 == 2 ? (int)(0x7F + Byte5 * 2) : (int)(0x7F - Byte5 * 2);
+                    m_oDeviceInfo.m_axis[0] = sign == 2 ? 0x7F + Byte4 * 2 : 0x7F - Byte4 * 2;
+                    m_oDeviceInfo.m_axis[1] = cmd1 == 2 ? 0x7F + Byte5 * 2 : 0x7F - Byte5 * 2;
 
                 }
             }
